@@ -125,7 +125,7 @@ namespace AlbeRix
             });
         }
 
-        private void ShowSettings()
+        internal void ShowSettings()
         {
             var existing = Windows.OfType<SettingsWindow>().FirstOrDefault();
             if (existing != null)
