@@ -87,22 +87,22 @@ public class GlowParticleEffect : IEffect
     {
         // With saturation and value fixed at 1, p is always 0. This is the standard HSV sextant
         // conversion.
-        double c = 1, x = 1;
+        double s = 1, v = 1;
         double h = hue / 60;
         int i = (int)Math.Floor(h);
         double f = h - i;
-        double p = x * (1 - c);
-        double q = x * (1 - c * f);
-        double t = x * (1 - c * (1 - f));
+        double p = v * (1 - s);
+        double q = v * (1 - s * f);
+        double t = v * (1 - s * (1 - f));
         // A hue of exactly 360 cannot occur after the modulo, so i stays within 0..5.
         switch (i)
         {
-            case 0: return Color.FromRgb((byte)(x * 255), (byte)(t * 255), (byte)(p * 255));
-            case 1: return Color.FromRgb((byte)(q * 255), (byte)(x * 255), (byte)(p * 255));
-            case 2: return Color.FromRgb((byte)(p * 255), (byte)(x * 255), (byte)(t * 255));
-            case 3: return Color.FromRgb((byte)(p * 255), (byte)(q * 255), (byte)(x * 255));
-            case 4: return Color.FromRgb((byte)(t * 255), (byte)(p * 255), (byte)(x * 255));
-            default: return Color.FromRgb((byte)(x * 255), (byte)(p * 255), (byte)(q * 255));
+            case 0: return Color.FromRgb((byte)(v * 255), (byte)(t * 255), (byte)(p * 255));
+            case 1: return Color.FromRgb((byte)(q * 255), (byte)(v * 255), (byte)(p * 255));
+            case 2: return Color.FromRgb((byte)(p * 255), (byte)(v * 255), (byte)(t * 255));
+            case 3: return Color.FromRgb((byte)(p * 255), (byte)(q * 255), (byte)(v * 255));
+            case 4: return Color.FromRgb((byte)(t * 255), (byte)(p * 255), (byte)(v * 255));
+            default: return Color.FromRgb((byte)(v * 255), (byte)(p * 255), (byte)(q * 255));
         }
     }
 }
